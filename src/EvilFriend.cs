@@ -414,6 +414,9 @@ public class EvilFriend : Stickman {
 	}
 	
 	private IEnumerator SetJumping(){
+		_jumping = true;
+		_jumpTimer = 0;
+		_jumpStart = transform.position;
 		yield return new WaitForSeconds(2);
 		SceneLoader.Load("Credits");
 	}

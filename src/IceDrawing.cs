@@ -422,7 +422,7 @@ public class IceDrawing : WorldDrawing
         if (Physics.Raycast(mainCamera.ScreenPointToRay(Input.mousePosition), out hit, 10000f, _layerMask))
         {
             // Hits on NoDraw surfaces reject the point.
-            if(hit.collider.gameObject.layer == LayerMaskConstants.NoDraw)
+            if(hit.collider.gameObject.layer == LayerConstants.NoDraw)
             {
                 return false;
             }

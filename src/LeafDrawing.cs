@@ -103,7 +103,7 @@ public class LeafDrawing : WorldDrawing
 			if(minIndex != -1)
 			{
 				RaycastHit hit;
-				if(lastIndex != -1 && minRatio * 2 < lastRatio)
+				if(lastIndex != -1 && minRatio * 2 >= lastRatio)
 				{
 					hit = hits[lastIndex];
 				}
