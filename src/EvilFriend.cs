@@ -193,9 +193,6 @@ public class EvilFriend : Stickman {
 		
 		//Possess the player
 		if(possessPlayer){
-			//Go to credits
-			SceneLoader.Load("Credits");
-			
 			Vector3 d = Player.instance.transform.position - transform.position;
 			// Within 1 unit (squared distance below 1) the friend snaps onto the player; outside
 			// it closes in at 20 units per second.

@@ -165,6 +165,7 @@ public class EvilFriendTests : Level {
 		Frames(0.25f);
 		Assert.Equal(player.transform.position, friend.transform.position);
 		Assert.True(friend.possessionSound.gameObject.activeSelf);
+		Assert.Null(Application.loadedLevelName);
 		Frames(2.5f);
 		Assert.InRange(player.health, 0.7f, 0.8f);
 		Frames(2.6f);
@@ -197,7 +198,7 @@ public class EvilFriendTests : Level {
 		Frames(6);
 		friend.endPossessionTrigger = true;
 		PlayerLoop.RunFrame(0.05f);
-		Application.loadedLevelName = null;
+		Assert.Null(Application.loadedLevelName);
 
 		Assert.False(player.evil);
 		Assert.Equal(1, player.speedMod);
