@@ -88,7 +88,7 @@ public class EvilFriend : Stickman {
 		
 		_inkBallShooter = GetComponentInChildren<InkBallShooter>();
 		
-		Messenger.instance.Subscribe("friend", new System.Action<Message>(OnFriendMessage));
+		Messenger.instance.Subscribe("friend", OnFriendMessage);
 	}
 			
 	public override void SetStickmanDrawing (StickmanDrawing stickman){

@@ -235,7 +235,7 @@ public class IceDrawing : WorldDrawing
 						{
 							allowAddition = false;
 							
-							GameObject steam = Instantiate(DrawingManager.instance.iceSteamObject) as GameObject;
+							GameObject steam = Instantiate(DrawingManager.instance.iceSteamObject);
 							steam.transform.parent = transform;
 							steam.transform.position = v;
 							_destroyOnFade.Add(steam);
