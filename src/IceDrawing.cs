@@ -87,8 +87,7 @@ public class IceDrawing : WorldDrawing
 
 					if(_lastInputPoint.HasValue)
 					{
-						Vector3 nonNullLast = _lastInputPoint.Value;
-						_currentWaterLine.AddSegment(nonNullLast, _inputPoint);
+						_currentWaterLine.AddSegment(_lastInputPoint.Value, _inputPoint);
 					}
 				}
 			}
@@ -174,8 +173,7 @@ public class IceDrawing : WorldDrawing
 			
 			for(int i = 0; i < _waterLinesToRemove.Count; ++i)
 			{
-				Line l = _waterLinesToRemove[i];
-				_waterLines.Remove(l);
+				_waterLines.Remove(_waterLinesToRemove[i]);
 			}
 
 			_waterLinesToRemove.Clear();
