@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Layer indices. Layer 17 is the liquid layer (IceDrawing.liquidMask).
+/// Layer indices. Layer 17 is the liquid layer (IceDrawing.liquidLayer).
 /// </summary>
 public static class LayerConstants
 {

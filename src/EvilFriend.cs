@@ -500,8 +500,8 @@ public class EvilFriend : Stickman {
 		evilHandLeft.transform.parent = evilBodyBack;
 		evilHandRight.transform.parent = evilBodyBack;
 		//Wide eyes
-		Vector3 eyeLeftPos = evilEyeLeft.localScale;
-		Vector3 eyeRightPos = evilEyeRight.localScale;
+		Vector3 eyeLeftScale = evilEyeLeft.localScale;
+		Vector3 eyeRightScale = evilEyeRight.localScale;
 		
 		Vector3 wingsScale = Vector3.one;
 		if(wings){
@@ -514,8 +514,8 @@ public class EvilFriend : Stickman {
 			// second, so the eyes widen to double and return to their saved scale.
 			float p = t < t2 ? t / t2 : (t1 - t) / t2;
 			
-			evilEyeLeft.localScale = Vector3.Lerp(eyeLeftPos, eyeLeftPos * 2f, p);
-			evilEyeRight.localScale = Vector3.Lerp(eyeRightPos, eyeRightPos * 2f, p);
+			evilEyeLeft.localScale = Vector3.Lerp(eyeLeftScale, eyeLeftScale * 2f, p);
+			evilEyeRight.localScale = Vector3.Lerp(eyeRightScale, eyeRightScale * 2f, p);
 			
 			if(wings)
 				wings.transform.localScale = Vector3.Lerp(wingsScale, Vector3.zero, t/t1);

@@ -11,7 +11,7 @@ public class IceDrawing : WorldDrawing
 	/// <summary>
 	/// Layer index passed to Graphics.DrawMesh for water lines, so they render on layer 17.
 	/// </summary>
-	public const int liquidMask = 17;
+	public const int liquidLayer = 17;
 
     [HideInInspector]
     public GameObject wireContainer;
@@ -168,7 +168,7 @@ public class IceDrawing : WorldDrawing
 
                 // Dead lines are still drawn this frame and removed afterwards, so the list is
                 // never changed while being iterated.
-                Graphics.DrawMesh(l.mesh, transform.localToWorldMatrix, waterMaterial, liquidMask);
+                Graphics.DrawMesh(l.mesh, transform.localToWorldMatrix, waterMaterial, liquidLayer);
 			}
 			
 			for(int i = 0; i < _waterLinesToRemove.Count; ++i)
